@@ -36,13 +36,18 @@ namespace Telrino.OnTime.Settings
 
 		internal static string KeyPath
 		{
-			get { return Path.Combine(Path.GetDirectoryName(Utils.GetConfigPath()), "Activation.key"); }
+			get { return BesideSettings("Activation.key"); }
 		}
 
 		// The activation id of the last successful activation.
 		internal static string IdPath
 		{
-			get { return Path.Combine(Path.GetDirectoryName(Utils.GetConfigPath()), "Activation.id"); }
+			get { return BesideSettings("Activation.id"); }
+		}
+
+		private static string BesideSettings(string fileName)
+		{
+			return Path.Combine(Path.GetDirectoryName(Utils.GetConfigPath()), fileName);
 		}
 
 		/// <summary>
