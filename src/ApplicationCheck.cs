@@ -232,7 +232,7 @@ namespace Telrino.OnTime.ReportsManager
 						if (
 							(!ak.HasMaintenance || ak.MaintenanceExpiration < TimeUtils.NowCs) &&
 							MessageBox.Show(
-								String.Format(OnTimeLocalization.GetString("startup_NoMaintenanceBetaMessage", rm), Assembly.GetExecutingAssembly().GetAssemblyVersionMajMin(), System.Environment.NewLine),
+								String.Format(OnTimeLocalization.GetString("startup_NoMaintenanceBetaMessage", rm), Assembly.GetExecutingAssembly().GetAssemblyVersionMajMin(), Environment.NewLine),
 								OnTimeLocalization.GetString("startup_NoMaintenanceBetaHeader", rm),
 								MessageBoxButtons.YesNo) != DialogResult.Yes)
 						{

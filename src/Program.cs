@@ -29,7 +29,7 @@ namespace Telrino.OnTime.ReportsManager
 			// dialog replaces them there if the user changes them.
 			AppDomain.CurrentDomain.SetData("AppSettings", settings);
 
-			Telrino.OnTime.DataLayer.Caches.UserCache.EnableCache = settings.EnableDataCache;
+			UserCache.EnableCache = settings.EnableDataCache;
 			AccountCache.EnableCache = settings.EnableDataCache;
 
 			// The report manager opens only when every start-up check succeeds and a user is
